@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ObjectivePanelHandler : MonoBehaviour
+{
+    public enum ObjectiveType { TIME, SUCCESS, REPSECTABLE, BONUS }
+
+    [SerializeField] private ObjectiveType type;
+    [SerializeField] private Color headerColor, successColor, failureColor;
+
+    public ObjectiveType Type { get { return type; } }
+    public bool ObjectifAchieved { get {  return objectifAchieved; } }
+
+    // PRIVATE M
+    private Image emptyStar, goldStar;
+    private Text objectiveText;
+    private string headerText, hintText;
+    private bool objectifAchieved;
+
+    void OnEnable()
+    {
+        emptyStar = transform.FindChild("Stars Panel/Empty Star Image").GetComponent<Image>();
+        goldStar = transform.FindChild("Stars Panel/Gold Star Image").GetComponent<Image>();
+        objectiveText = transform.FindChild("Texts Panel/Text").GetComponent<Text>();
+    }
+
+    public void Activate(string header, string hint, bool success)
+    {
+        if (!gameObject.activeSelf)
+        {
+            gameObject.SetActive(true);
+        }
+
+        Color hintColor = success ? successColor : failureColor;
+        objectiveText.text = "<color=" + headerColor.ToRGBAHex() + ">" + header + "</color>\n" + "<color=" + hintColor.ToRGBAHex() + ">" + hint + "</color>";
+
+        goldStar.enabled = success;
+        emptyStar.enabled = !success;
+
+        objectifAchieved = success;
+    }
+
+    public void Deactivate()
+    {
+        objectifAchieved = false;
+
+        if (emptyStar.enabled)
+        {
+            emptyStar.enabled = false;
+        }
+
+        if (goldStar.enabled)
+        {
+            goldStar.enabled = false;
+        }
+
+        if (gameObject.activeSelf)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using System.Collections;
+
+public class PointerCloseInventoryDetection : MonoBehaviour, IPointerExitHandler, IPointerEnterHandler
+{
+    [SerializeField] private float delayBeforeClosing;
+
+    private IEnumerator routine;
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        if (routine != null)
+        {
+            StopCoroutine(routine);
+        }
+
+        routine = Coroutine();
+        StartCoroutine(routine);
+    }
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        if (routine != null)
+        {
+            StopCoroutine(routine);
+        }
+
+        routine = null;
+    }
+
+    private void CloseInventory()
+    {
+        if (MBSingletonGlobal<PointerManager>.Instance.IsActive && MBSingletonGlobal<Inventory>.Instance.IsActive)
+        {
+            MBSingletonGlobal<Inventory>.Instance.Toggle();
+        }
+    }
+
+    private IEnumerator Coroutine()
+    {
+        yield return new WaitForSeconds(delayBeforeClosing);
+        CloseInventory();
+    }
+}
