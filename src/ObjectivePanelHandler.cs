@@ -24,20 +24,20 @@ public class ObjectivePanelHandler : MonoBehaviour
         objectiveText = transform.FindChild("Texts Panel/Text").GetComponent<Text>();
     }
 
-    public void Activate(string header, string hint, bool success)
+    public void Activate(string title, string objective, bool isValid)
     {
         if (!gameObject.activeSelf)
         {
             gameObject.SetActive(true);
         }
 
-        Color hintColor = success ? successColor : failureColor;
-        objectiveText.text = "<color=" + headerColor.ToRGBAHex() + ">" + header + "</color>\n" + "<color=" + hintColor.ToRGBAHex() + ">" + hint + "</color>";
+        Color hintColor = isValid ? successColor : failureColor;
+        objectiveText.text = "<color=" + headerColor.ToRGBAHex() + ">" + title + "</color>\n" + "<color=" + hintColor.ToRGBAHex() + ">" + objective + "</color>";
 
-        goldStar.enabled = success;
-        emptyStar.enabled = !success;
+        goldStar.enabled = isValid;
+        emptyStar.enabled = !isValid;
 
-        objectifAchieved = success;
+        objectifAchieved = isValid;
     }
 
     public void Deactivate()
