@@ -104,6 +104,12 @@ public static class Host
 			screen.AppendFormat("{0} alpha {1:0.00}\n", group.name, group.alpha);
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != ""))
 			screen.AppendLine("  " + text.transform.parent.name + "/" + text.name + ": " + Regex.Replace(text.text, "<.*?>", "").Replace("\n", " | "));
+		string buttons = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>().Select(b => b.name));
+		if (buttons != "")
+			screen.AppendLine("Buttons: " + buttons);
+		int stars = UnityEngine.Object.FindObjectsOfType<Image>().Count(i => i.enabled && i.name == "Gold Star Image");
+		if (stars > 0)
+			screen.AppendLine("Gold stars: " + stars);
 		if (PointerManager.Instance != null && PointerManager.Instance.IsActive)
 		{
 			Image border = GameObject.Find("Pointer Border").GetComponent<Image>();

@@ -16,7 +16,7 @@ public class TheoryPanelHandler : MonoBehaviour {
 		if (!string.IsNullOrEmpty(link)) {
 			text += (text.Length > 0 ? "\n" : string.Empty) + "<color=" + LevelResultManager.Instance.LinkTextColor.ToRGBAHex() + ">" + link + "</color>";
 		}
-		base.GetComponentInChildren<Text>().text = text;
+		base.transform.FindChild("Text").GetComponent<Text>().text = text;
 	}
 	
 	/// <summary>
