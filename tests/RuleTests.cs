@@ -34,6 +34,7 @@ public class RuleTests : GameTest
 		Assert.Equal(respectable, Valid(ObjectiveType.REPSECTABLE));
 		Assert.Equal(unlocked, Find("Next Level Button") != null);
 		Assert.Equal(!unlocked, Find("Locked Next Level Button") != null);
+		Assert.Null(Find("Theory Panel"));
 	}
 
 	[Theory]
