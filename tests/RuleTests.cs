@@ -135,6 +135,19 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void CharacterStandsUpOnTheGroundUnlessFalling()
+	{
+		Transform character = Find("Character").transform;
+		character.rotation = Quaternion.Euler(new Vector3(30, 90, 0));
+		Do("wait 3");
+		Assert.InRange(character.up.y, 0.99f, 1.01f);
+		Do("click PlayerController.Fall");
+		character.rotation = Quaternion.Euler(new Vector3(30, 90, 0));
+		Do("wait 3");
+		Assert.True(character.up.y < 0.9f);
+	}
+
+	[Fact]
 	public void LevelsFollowEachOtherUntilTheLast()
 	{
 		Assert.Equal(LevelID.LEVEL_2, LevelID.LEVEL_1.Next());
