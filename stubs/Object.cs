@@ -25,8 +25,8 @@ namespace UnityEngine
 			if (go != null)
 			{
 				if (go.activeInHierarchy) Engine.ActivationChanged(go, false);
-				go.transform.SetParent(null);
 				foreach (GameObject g in go.Tree()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
+				go.transform.SetParent(null);
 				Engine.objects.RemoveAll(g => g.destroyed);
 			}
 			else if (obj is Component c && c != null)
