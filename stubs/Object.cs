@@ -21,26 +21,16 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			GameObject go = obj as GameObject;
-			if (go != null)
-			{
-				if (go.activeInHierarchy) Engine.ActivationChanged(go, false);
-				foreach (GameObject g in go.Tree()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
-				go.transform.SetParent(null);
-				Engine.objects.RemoveAll(g => g.destroyed);
-			}
-			else if (obj is Component c && c != null)
-			{
-				if (c is MonoBehaviour mb && mb.gameObject.activeInHierarchy && mb.enabled) Engine.Send(mb, "OnDisable");
-				c.gameObject.components.Remove(c);
-				c.destroyed = true;
-			}
+			GameObject go = (GameObject)obj;
+			if (go.activeInHierarchy) Engine.ActivationChanged(go, false);
+			foreach (GameObject g in go.Tree()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
+			go.transform.SetParent(null);
+			Engine.objects.RemoveAll(g => g.destroyed);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject ?? ((Component)target).gameObject;
-			go.keep = true;
+			((GameObject)target).keep = true;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
