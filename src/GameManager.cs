@@ -227,7 +227,9 @@ using UnityEngine.UI;
 
         public void LevelSelectValidate()
         {
+            isPlayMode = false;
             SetLevel((Level.LevelID)levelSelectDropDown.value, true);
+            LevelResultManager.Instance.Display(false);
             levelSelectDropDown.gameObject.SetActive(false);
             levelValidateButton.gameObject.SetActive(false);
             Pause(false);

@@ -182,6 +182,20 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void LevelChosenAfterPlayingCanBeBuiltAndPlayed()
+	{
+		Build("Poutre bois", "400 300");
+		Do("click GameManager.PlayLevel", "wait 3");
+		Assert.NotNull(Find("Level Result Handler"));
+		Choose(LevelID.LEVEL_4);
+		Assert.False(GameManager.Instance.IsPlayMode);
+		Assert.Null(Find("Level Result Handler"));
+		Build("Glace", "400 300");
+		Do("click GameManager.PlayLevel", "wait 5");
+		Assert.NotNull(Find("Level Result Handler"));
+	}
+
+	[Fact]
 	public void CamerasFollowTheCharacterSwapAndStayBehindOnAFall()
 	{
 		Camera main = Camera.main;
