@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -92,7 +93,11 @@ public static class Host
 		CanvasEffects effects = UnityEngine.Object.FindObjectOfType<CanvasEffects>();
 		CanvasGroup[] groups = effects != null ? effects.GetComponentsInChildren<CanvasGroup>() : new CanvasGroup[0];
 		if (groups.Length == 2)
-			screen.AppendFormat(" | fade {0:0.00} flash {1:0.00}", groups[0].alpha, groups[1].alpha);
+		{
+			Canvas effectsCanvas = effects.GetComponentInChildren<Canvas>();
+			bool over = UnityEngine.Object.FindObjectsOfType<Canvas>().All(c => c == effectsCanvas || c.sortingOrder < effectsCanvas.sortingOrder);
+			screen.AppendFormat(" | fade {0:0.00} flash {1:0.00} {2} the game", groups[0].alpha, groups[1].alpha, over ? "over" : "under");
+		}
 		if (CameraManager.Instance != null && CameraManager.Instance.CurrentCamera != null)
 			screen.Append(" | camera " + CameraManager.Instance.CurrentCamera.name);
 		screen.AppendLine("]");
@@ -102,11 +107,14 @@ public static class Host
 				.Where(t => t.gameObject.activeSelf && t.name != "Pointer Border").Select(t => t.name)));
 		foreach (CanvasGroup group in UnityEngine.Object.FindObjectsOfType<SplashScreenManager>().SelectMany(s => s.GetComponentsInChildren<CanvasGroup>()))
 			screen.AppendFormat("{0} alpha {1:0.00}\n", group.name, group.alpha);
-		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != ""))
+		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(InOrder)
+			.Select(t => t.GetComponent<Text>()).Where(t => t != null && t.enabled && t.gameObject.activeInHierarchy && t.text != ""))
 			screen.AppendLine("  " + text.transform.parent.name + "/" + text.name + ": " + Regex.Replace(text.text, "<.*?>", "").Replace("\n", " | "));
 		string buttons = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>().Select(b => b.name));
 		if (buttons != "")
 			screen.AppendLine("Buttons: " + buttons);
+		foreach (Dropdown dropdown in UnityEngine.Object.FindObjectsOfType<Dropdown>())
+			screen.AppendLine(dropdown.name + ": " + string.Join(", ", dropdown.options.Select((o, i) => i + " " + o.text)) + "; chosen " + dropdown.value);
 		int stars = UnityEngine.Object.FindObjectsOfType<Image>().Count(i => i.enabled && i.name == "Gold Star Image");
 		if (stars > 0)
 			screen.AppendLine("Gold stars: " + stars);
@@ -115,6 +123,19 @@ public static class Host
 			Image border = GameObject.Find("Pointer Border").GetComponent<Image>();
 			screen.AppendLine("Pointer at " + new Vector2(border.transform.position.x, border.transform.position.y) + (border.color.g == 1 && border.color.r == 0 ? " over a zone" : ""));
 		}
+		Camera camera = CameraManager.Instance != null ? CameraManager.Instance.CurrentCamera : null;
+		LevelHandler level = game != null && camera != null ? game.CurrentLevel : null;
+		foreach (ConstructionZone zone in level != null ? level.GetComponentsInChildren<ConstructionZone>() : new ConstructionZone[0])
+		{
+			Vector3 d = zone.transform.position - camera.transform.position, right = camera.transform.right, up = camera.transform.up;
+			screen.AppendFormat("{0} at ({1:0}, {2:0}): {3}\n", zone.name, 400 + 100 * (d.x * right.x + d.y * right.y + d.z * right.z), 300 + 100 * (d.x * up.x + d.y * up.y + d.z * up.z),
+				string.Join(", ", zone.Structures.Where(s => s.gameObject.activeSelf).Select(s => s.name + (s == zone.BuiltStructure ? " built" : " previewed")).DefaultIfEmpty("empty")));
+		}
+		foreach (StructuralElementHandler structure in (level != null ? level.GetComponentsInChildren<StructuralElementHandler>() : new StructuralElementHandler[0]).Where(s => s.PositionID == -1))
+		{
+			Animator animator = structure.GetComponent<Animator>();
+			screen.AppendLine(structure.name + (animator.lastTrigger != null ? ", last animation " + animator.lastTrigger : "") + (structure.GetComponent<Rigidbody>().isKinematic ? "" : ", falling"));
+		}
 		if (PlayerController.Instance != null)
 		{
 			Animator animator = PlayerController.Instance.GetComponentInChildren<Animator>();
@@ -122,5 +143,10 @@ public static class Host
 				+ (animator.GetBool("isWalking") ? ", walking" : "") + (animator.GetBool("isHanging") ? ", hanging" : "") + (animator.GetBool("isFalling") ? ", falling" : ""));
 		}
 		return screen.ToString();
+	}
+
+	static IEnumerable<Transform> InOrder(Transform parent)
+	{
+		return Enumerable.Range(0, parent.childCount).Select(parent.GetChild).SelectMany(InOrder).Prepend(parent);
 	}
 }

@@ -242,7 +242,7 @@ public class JobTests : GameTest
 	public void WalkingFiresJumpsBeamLiftAndHangingElement()
 	{
 		Choose(LevelID.LEVEL_2);
-		Build("Planche", "1100 300");
+		Build("Planche", "700 300");
 		Do("click GameManager.PlayLevel", "wait 1.1");
 		Assert.Equal("Jump", Animator("Player").lastTrigger);
 		Do("wait 1.4");

@@ -26,7 +26,7 @@ public class RuleTests : GameTest
 	public void ExperimentationObjectivesFollowTheConstructionType(string item, bool bonus, bool respectable, bool unlocked)
 	{
 		Choose(LevelID.LEVEL_2);
-		Build(item, "1100 300");
+		Build(item, "700 300");
 		Succeed();
 		Assert.Contains("Mission Réussie\nSuccès", Objectives());
 		Assert.Contains("Objectif bonus\nPlanche : économique", Objectives());
@@ -93,7 +93,7 @@ public class RuleTests : GameTest
 		Do("drag Glace");
 		Assert.False(PointerManager.Instance.IsActive);
 		Choose(LevelID.LEVEL_2);
-		Build("Planche", "1100 300");
+		Build("Planche", "700 300");
 		Assert.Equal("", Stack("Planche"));
 		Do("click GameManager.PlayLevel", "click Inventory.Toggle", "drag Planche");
 		Assert.False(PointerManager.Instance.IsActive);
@@ -124,7 +124,7 @@ public class RuleTests : GameTest
 		Choose(LevelID.LEVEL_2);
 		GameObject hanging = Find("Hanging Element");
 		Scenes.Set(hanging.GetComponent<HangingElement>(), "fallWithPlayer", true);
-		Build("Planche", "1100 300");
+		Build("Planche", "700 300");
 		Do("click GameManager.PlayLevel", "wait 6.5");
 		Assert.True(PlayerController.Instance.IsFalling);
 		Assert.False(hanging.GetComponent<Rigidbody>().isKinematic);
