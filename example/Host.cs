@@ -124,17 +124,19 @@ public static class Host
 			screen.AppendLine("Pointer at " + new Vector2(border.transform.position.x, border.transform.position.y) + (border.color.g == 1 && border.color.r == 0 ? " over a zone" : ""));
 		}
 		Camera camera = CameraManager.Instance != null ? CameraManager.Instance.CurrentCamera : null;
-		LevelHandler level = game != null && camera != null ? game.CurrentLevel : null;
-		foreach (ConstructionZone zone in level != null ? level.GetComponentsInChildren<ConstructionZone>() : new ConstructionZone[0])
+		if (game != null && game.CurrentLevel != null && camera != null)
 		{
-			Vector3 d = zone.transform.position - camera.transform.position, right = camera.transform.right, up = camera.transform.up;
-			screen.AppendFormat("{0} at ({1:0}, {2:0}): {3}\n", zone.name, 400 + 100 * (d.x * right.x + d.y * right.y + d.z * right.z), 300 + 100 * (d.x * up.x + d.y * up.y + d.z * up.z),
-				string.Join(", ", zone.Structures.Where(s => s.gameObject.activeSelf).Select(s => s.name + (s == zone.BuiltStructure ? " built" : " previewed")).DefaultIfEmpty("empty")));
-		}
-		foreach (StructuralElementHandler structure in (level != null ? level.GetComponentsInChildren<StructuralElementHandler>() : new StructuralElementHandler[0]).Where(s => s.PositionID == -1))
-		{
-			Animator animator = structure.GetComponent<Animator>();
-			screen.AppendLine(structure.name + (animator.lastTrigger != null ? ", last animation " + animator.lastTrigger : "") + (structure.GetComponent<Rigidbody>().isKinematic ? "" : ", falling"));
+			foreach (ConstructionZone zone in game.CurrentLevel.GetComponentsInChildren<ConstructionZone>())
+			{
+				Vector3 point = camera.WorldToScreenPoint(zone.transform.position);
+				screen.AppendFormat("{0} at ({1:0}, {2:0}): {3}\n", zone.name, point.x, point.y,
+					string.Join(", ", zone.Structures.Where(s => s.gameObject.activeSelf).Select(s => s.name + (s == zone.BuiltStructure ? " built" : " previewed")).DefaultIfEmpty("empty")));
+			}
+			foreach (StructuralElementHandler structure in game.CurrentLevel.GetComponentsInChildren<StructuralElementHandler>().Where(s => s.PositionID == -1))
+			{
+				Animator animator = structure.GetComponent<Animator>();
+				screen.AppendLine(structure.name + (animator.lastTrigger != null ? ", last animation " + animator.lastTrigger : "") + (structure.GetComponent<Rigidbody>().isKinematic ? "" : ", falling"));
+			}
 		}
 		if (PlayerController.Instance != null)
 		{

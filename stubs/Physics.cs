@@ -1,6 +1,6 @@
 // Stands in for the Unity engine: plain physics (box colliders, contacts and rays; no gravity or forces move anything) and cameras.
 // Screen to world: a camera's ray starts at its position, moved along its right and up axes by one unit for
-// every 100 pixels from the centre of an 800 x 600 screen, and goes along its forward axis.
+// every 100 pixels from the centre of an 800 x 600 screen, and goes along its forward axis; WorldToScreenPoint is the inverse.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,6 +153,12 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			return new Ray(transform.position + transform.right * ((position.x - 400) / 100) + transform.up * ((position.y - 300) / 100), transform.forward);
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 d = position - transform.position;
+			return new Vector3(400 + 100 * Vector3.Dot(d, transform.right), 300 + 100 * Vector3.Dot(d, transform.up), Vector3.Dot(d, transform.forward));
 		}
 	}
 }
