@@ -100,12 +100,12 @@ using UnityEngine.SceneManagement;
             }
 
             initialFade = alpha;
-            duration = p_fadingDuration * (1f - (p_fadingAmount - initialFade));
+            duration = p_fadingDuration * Mathf.Abs(p_fadingAmount - initialFade);
             
             while (alpha < 1f)
             {
                 timeSinceStarted = Time.unscaledTime - startTime;
-                alpha = Mathf.Clamp01(timeSinceStarted / duration);
+                alpha = duration > 0f ? Mathf.Clamp01(timeSinceStarted / duration) : 1f;
 
                 alpha = fadeOutCurve.Evaluate(alpha);
 

@@ -381,7 +381,7 @@ public class LevelHandler : MonoBehaviour {
 			}
 			
 			// once the non built structures are removed, we can finally match to a situation
-			this.situation = toIntersect[0];
+			this.situation = (toIntersect.Count > 0) ? toIntersect[0] : -1;
 			
 			// build the construction types
 			this.constructionTypes.Clear();

@@ -9,6 +9,7 @@ public class LiftController : MonoBehaviour
 
     private IEnumerator liftRoutine;
     private Vector3 downPosition;
+    private Transform playerParent;
 
 	void Start ()
     {
@@ -49,6 +50,11 @@ public class LiftController : MonoBehaviour
             StopCoroutine(liftRoutine);
         }
 
+        if (MBSingletonGlobal<PlayerController>.Instance.transform.parent == transform)
+        {
+            MBSingletonGlobal<PlayerController>.Instance.transform.SetParent(playerParent);
+        }
+
         liftRoutine = downCoroutine();
         StartCoroutine(liftRoutine);
     }
@@ -62,7 +68,7 @@ public class LiftController : MonoBehaviour
         float timeSinceStarted = 0;
         float t = 0;
 
-        Transform playerParent = MBSingletonGlobal<PlayerController>.Instance.transform.parent;
+        playerParent = MBSingletonGlobal<PlayerController>.Instance.transform.parent;
         MBSingletonGlobal<PlayerController>.Instance.transform.SetParent(transform);
 
         while (t < 1)

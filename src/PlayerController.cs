@@ -339,17 +339,17 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
 
     public void StopMoving()
     {
+        if (moveRoutine != null)
+        {                 
+            StopCoroutine(moveRoutine);
+        }
+
         if (!isMoving)
         {
             return;
         }
 
         SetMovingAnimation(walkingSurface, false);
-
-        if (moveRoutine != null)
-        {                 
-            StopCoroutine(moveRoutine);
-        }
 
         isMoving = false;
     }

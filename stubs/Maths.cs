@@ -147,6 +147,7 @@ namespace UnityEngine
 		public static float Clamp01(float value) { return Clamp(value, 0, 1); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Abs(float value) { return Math.Abs(value); }
 		public static int CeilToInt(float value) { return (int)Math.Ceiling(value); }
 	}
 

@@ -135,6 +135,8 @@ public class JobTests : GameTest
 		Assert.Equal("Defeat", Animator("Player").lastTrigger);
 		Assert.False(GameManager.Instance.IsPlayMode);
 		Assert.NotNull(Find("Statement Handler"));
+		Do("click GameManager.StartLevel", "click GameManager.PlayLevel", "click PlayerController.Fall", "wait 1");
+		Assert.Equal(Find("Point 0").transform.position, PlayerController.Instance.transform.position);
 	}
 
 	[Fact]
@@ -221,6 +223,11 @@ public class JobTests : GameTest
 		Do("click GameManager.PlayLevel");
 		Assert.Equal(0, GameManager.Instance.CurrentLevel.Situation);
 		Assert.Equal("Pont bois", level.FindChild(material + " Environment").GetComponent<Animator>().lastTrigger);
+		Choose(LevelID.LEVEL_3);
+		Build("Poutre bois", "100 300");
+		Do("click GameManager.PlayLevel");
+		material = GameManager.Instance.CurrentLevel.CurrentScenario.material.ToString();
+		Assert.False(level.FindChild(material + " Environment").GetComponent<Rigidbody>().isKinematic);
 	}
 
 	[Fact]
@@ -260,6 +267,8 @@ public class JobTests : GameTest
 		Assert.NotNull(Find("Level Result Handler"));
 		Do("click PlayerController.ReplaceCharacter");
 		Assert.False(Find("Hanging Element").GetComponent<Collider>().isTrigger);
+		Do("touch Lift", "wait 0.2", "touch Point 0", "wait 1");
+		Assert.Null(PlayerController.Instance.transform.parent);
 	}
 
 	[Fact]
@@ -274,7 +283,9 @@ public class JobTests : GameTest
 		Assert.Equal(0f, fade.alpha);
 		Do("click CanvasEffects.Flash 1");
 		Assert.True(flash.alpha > 0.9f);
-		Do("wait 1.1", "click CanvasEffects.FadeOut 1 1 false ALL", "wait 1.1");
+		Do("wait 1.1", "click CanvasEffects.FadeOut 1 1 false ALL", "wait 0.5");
+		Assert.InRange(fade.alpha, 0.3f, 0.7f);
+		Do("wait 0.6");
 		Assert.Equal(0f, flash.alpha);
 		Assert.Equal(1f, fade.alpha);
 		Assert.True(effects.sortingOrder >= 10);
