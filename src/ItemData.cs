@@ -22,7 +22,7 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IPointer
 		
 		// if a drag can be done
 		if (this.item != null && this.stackAmount != 0) {
-			MBSingletonGlobal<PointerManager>.Instance.BeginDrag(eventData, this, EndDrag);
+			PointerManager.Instance.BeginDrag(eventData, this, EndDrag);
 		
 			base.GetComponent<CanvasGroup>().blocksRaycasts = false;
 		

@@ -80,7 +80,7 @@ public class LevelResultManager : MBSingletonGlobal<LevelResultManager>
 
         if (value)
         {
-            theoryEndGamePanel.Activate(MBSingletonGlobal<GameManager>.Instance.CurrentLevel.TheoryInstruction, MBSingletonGlobal<GameManager>.Instance.CurrentLevel.TheoryLink);
+            theoryEndGamePanel.Activate(GameManager.Instance.CurrentLevel.TheoryInstruction, GameManager.Instance.CurrentLevel.TheoryLink);
             Canvas.ForceUpdateCanvases();
         }
     }
@@ -88,7 +88,7 @@ public class LevelResultManager : MBSingletonGlobal<LevelResultManager>
     private void CheckSucces()
     {
         bool success = true;
-        int neededStars = MBSingletonGlobal<GameManager>.Instance.CurrentLevel.IsExperimentationLevel ? experimentationLevelsGoldStarRequirement : nonExperimentationLevelsGoldStarRequirement;
+        int neededStars = GameManager.Instance.CurrentLevel.IsExperimentationLevel ? experimentationLevelsGoldStarRequirement : nonExperimentationLevelsGoldStarRequirement;
 
         if (neededStars > 0)
         {

@@ -50,9 +50,9 @@ public class LiftController : MonoBehaviour
             StopCoroutine(liftRoutine);
         }
 
-        if (MBSingletonGlobal<PlayerController>.Instance.transform.parent == transform)
+        if (PlayerController.Instance.transform.parent == transform)
         {
-            MBSingletonGlobal<PlayerController>.Instance.transform.SetParent(playerParent);
+            PlayerController.Instance.transform.SetParent(playerParent);
         }
 
         liftRoutine = downCoroutine();
@@ -68,8 +68,8 @@ public class LiftController : MonoBehaviour
         float timeSinceStarted = 0;
         float t = 0;
 
-        playerParent = MBSingletonGlobal<PlayerController>.Instance.transform.parent;
-        MBSingletonGlobal<PlayerController>.Instance.transform.SetParent(transform);
+        playerParent = PlayerController.Instance.transform.parent;
+        PlayerController.Instance.transform.SetParent(transform);
 
         while (t < 1)
         {
@@ -82,7 +82,7 @@ public class LiftController : MonoBehaviour
         }
 
         transform.position = upPosition;
-        MBSingletonGlobal<PlayerController>.Instance.transform.SetParent(playerParent);
+        PlayerController.Instance.transform.SetParent(playerParent);
     }
 
     private IEnumerator downCoroutine()

@@ -17,7 +17,7 @@ public class PathPoint : MonoBehaviour
     {
         if (c.gameObject.tag == "Player")
         {
-            MBSingletonGlobal<PlayerController>.Instance.ContinueParcour(this);
+            PlayerController.Instance.ContinueParcour(this);
         }
     }
 }

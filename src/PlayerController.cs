@@ -169,7 +169,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
             return;
         }
 
-        MBSingletonGlobal<CameraManager>.Instance.AttachCamera(false);
+        CameraManager.Instance.AttachCamera(false);
 
         StopMoving();
         rb.constraints = RigidbodyConstraints.None;
@@ -231,7 +231,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
         else
         {
             PlaceCharacter(index);
-            MBSingletonGlobal<GameManager>.Instance.IntroLevel();
+            GameManager.Instance.IntroLevel();
         }
     }
 
@@ -277,7 +277,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
 
         if (incrementFalls)
         {
-            MBSingletonGlobal<GameManager>.Instance.CurrentLevel.FallsAmount++;
+            GameManager.Instance.CurrentLevel.FallsAmount++;
         }
 
         inStartPosition = true;
@@ -326,7 +326,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
 
     private void Move(float delay, List<PathPoint> path)
     {
-        MBSingletonGlobal<CameraManager>.Instance.AttachCamera(true);
+        CameraManager.Instance.AttachCamera(true);
 
         if (moveRoutine != null)
         {
@@ -436,7 +436,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
             if (Vector2.Distance(characterPlanPosition, lastPathPointPlanPosition) < 1f)
             {
                 isParcouring = false;
-                MBSingletonGlobal<GameManager>.Instance.CurrentLevel.Success();
+                GameManager.Instance.CurrentLevel.Success();
             }
         }
         else
@@ -446,7 +446,7 @@ public class PlayerController : MBSingletonGlobal<PlayerController>
 
             inStartPosition = true;
 
-            MBSingletonGlobal<GameManager>.Instance.IntroLevel();
+            GameManager.Instance.IntroLevel();
         }
 
         StopMoving();

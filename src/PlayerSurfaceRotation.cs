@@ -8,7 +8,7 @@ public class PlayerSurfaceRotation : MonoBehaviour
 
 	void Update ()
     {
-        if (!MBSingletonGlobal<PlayerController>.Instance.IsFalling)
+        if (!PlayerController.Instance.IsFalling)
         {
             CharacterFaceRelativeToSurface();
         }

@@ -31,9 +31,9 @@ public class PointerCloseInventoryDetection : MonoBehaviour, IPointerExitHandler
 
     private void CloseInventory()
     {
-        if (MBSingletonGlobal<PointerManager>.Instance.IsActive && MBSingletonGlobal<Inventory>.Instance.IsActive)
+        if (PointerManager.Instance.IsActive && Inventory.Instance.IsActive)
         {
-            MBSingletonGlobal<Inventory>.Instance.Toggle();
+            Inventory.Instance.Toggle();
         }
     }
 

@@ -137,7 +137,7 @@ public class PointerManager : MBSingletonGlobal<PointerManager> {
 	private void CheckDropZone() {
 
 		// Send a raycast to see if the pointer is above a construction zone
-		Ray ray = MBSingletonGlobal<CameraManager>.Instance.CurrentCamera.ScreenPointToRay(eventData.position);
+		Ray ray = CameraManager.Instance.CurrentCamera.ScreenPointToRay(eventData.position);
 		RaycastHit hit;
 
 		// Set up the layer mask so the raycast only return the construction zone layer

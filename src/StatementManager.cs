@@ -119,15 +119,15 @@ public class StatementManager : MBSingletonGlobal<StatementManager> {
 		statementHandler.SetActive(value);
 
 		// Hide the interface and inventory while the statements are shown
-		MBSingletonGlobal<InterfaceManager>.Instance.Display(!value);
-		if (value && MBSingletonGlobal<Inventory>.Instance.IsActive) {
-			MBSingletonGlobal<Inventory>.Instance.Toggle();
+		InterfaceManager.Instance.Display(!value);
+		if (value && Inventory.Instance.IsActive) {
+			Inventory.Instance.Toggle();
 		}
 
 		isDisplayed = value;
 
 		// Do a little fade out
-		MBSingletonGlobal<CanvasEffects>.Instance.FadeOut(0.5f, 0f, false, AffectUI.DEFAULT);
+		CanvasEffects.Instance.FadeOut(0.5f, 0f, false, AffectUI.DEFAULT);
 	}
 
 	/// <summary>
