@@ -66,7 +66,7 @@ public class Inventory : MBSingletonGlobal<Inventory> {
 					// only add the items that appear on the level
 					items.Add(this.inventoryItemList.itemList[i]);
 				
-					GameObject slot = Instantiate(this.inventorySlot) as GameObject;				
+					GameObject slot = Instantiate(this.inventorySlot);				
 					this.slots.Add(slot);
 				
 					slot.transform.SetParent(this.slotPanel.transform);
@@ -140,7 +140,7 @@ public class Inventory : MBSingletonGlobal<Inventory> {
 		// loop creating items
 		for (int i = 0; i < this.items.Count; i++) {
 			// Create item
-			GameObject item = Instantiate(this.inventoryItem) as GameObject;
+			GameObject item = Instantiate(this.inventoryItem);
 			
 			item.name = this.items[i].itemName;
 			item.transform.SetParent(this.slots[i].transform);
@@ -239,7 +239,7 @@ public class Inventory : MBSingletonGlobal<Inventory> {
 				itemData.text = text_content;
 				
 				Canvas.ForceUpdateCanvases();
-				item.transform.FindChild("Expand").GetComponent<UnityEngine.UI.LayoutElement>().minHeight = itemData.GetComponent<RectTransform>().sizeDelta.y + 9;
+				item.transform.FindChild("Expand").GetComponent<LayoutElement>().minHeight = itemData.GetComponent<RectTransform>().sizeDelta.y + 9;
 					
 				item.transform.FindChild("Expand").gameObject.SetActive(false);
 			} else {

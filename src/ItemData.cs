@@ -87,7 +87,7 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IPointer
 			
 		RaycastHit hit;
 		LayerMask mask = 1 << LayerMask.NameToLayer("ConstructionZone");
-		if (Physics.Raycast(ray, out hit, float.PositiveInfinity, (int)mask)) {
+		if (Physics.Raycast(ray, out hit, float.PositiveInfinity, mask)) {
 			Transform obj = hit.collider.transform;
 				
 			// find the composite object's parent for instantiate to work upon
