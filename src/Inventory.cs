@@ -171,8 +171,7 @@ public class Inventory : MBSingletonGlobal<Inventory> {
 							// fetch the construction length
 							Statement[] statements = GameManager.Instance.CurrentLevel.CurrentScenario.statements;
 							foreach (Statement statement in statements) {
-								Statement.Data[] dataType = statement.data;
-								foreach (Statement.Data data in dataType) {
+								foreach (Statement.Data data in statement.data) {
 									if (data.header.Contains("Longueur") || data.header.Contains("Distance")) {
 										string value2 = data.data;
 										int end = value2.IndexOf(" ");
@@ -201,8 +200,7 @@ public class Inventory : MBSingletonGlobal<Inventory> {
 						// fetch the construction length
 						Statement[] statements = GameManager.Instance.CurrentLevel.CurrentScenario.statements;
 						foreach (Statement statement in statements) {
-							Statement.Data[] dataType = statement.data;
-							foreach (Statement.Data data in dataType) {
+							foreach (Statement.Data data in statement.data) {
 								if (data.header.Contains("Longueur") || data.header.Contains("Distance")) {
 									float length = 0;
 									string value2 = data.data;
