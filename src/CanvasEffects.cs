@@ -43,7 +43,7 @@ using UnityEngine.SceneManagement;
             get { return fadeDuration; }
         }
 
-        public float FashDuration
+        public float FlashDuration
         {
             get { return flashDuration; }
         }

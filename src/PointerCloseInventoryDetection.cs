@@ -15,7 +15,7 @@ public class PointerCloseInventoryDetection : MonoBehaviour, IPointerExitHandler
             StopCoroutine(routine);
         }
 
-        routine = Coroutine();
+        routine = CloseInventoryCoroutine();
         StartCoroutine(routine);
     }
 
@@ -37,7 +37,7 @@ public class PointerCloseInventoryDetection : MonoBehaviour, IPointerExitHandler
         }
     }
 
-    private IEnumerator Coroutine()
+    private IEnumerator CloseInventoryCoroutine()
     {
         yield return new WaitForSeconds(delayBeforeClosing);
         CloseInventory();
